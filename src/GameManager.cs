@@ -9,9 +9,6 @@ using Lean.Localization;
 using ExtensionMethods;
 using UnityStandardAssets.ImageEffects;
 
-public enum MoveDriection { Up, Down, Left, Right }
-public enum GameState { Initializing, Generating, Eliminating, Moving, Playing, Clear }
-
 public class GameManager : MonoBehaviour
 {
     [Range(0f, 2f)]

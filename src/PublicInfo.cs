@@ -17,4 +17,10 @@ public class PublicInfo
     /// </summary>
     public static float scrollRectPosition = 1f;
     public static Vector2 zeroSizeDelta = new Vector2(0, 0);
+
+    /// <summary>
+    /// Hint points that an ad or a purchase gives; each value is its number of points.
+    /// </summary>
+    public enum RewardType { FiveHintPoints = 5, TwentyHintPoints = 20, FiftyHintPoints = 50, HundredHintPoints = 100 }
+    public enum TileNumbers { Zero, One, Two }
 }
