@@ -56,6 +56,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// As in Unity, a script's exception is logged and ends only the call or coroutine that
+        /// threw it.
+        /// </summary>
+        public static void LogException(Exception e)
+        {
+            Log("[exception] " + e);
+        }
+
         public static void RegisterScene(string name, Action build)
         {
             scenes[name] = build;
@@ -521,7 +530,15 @@ namespace UnityEngine
                 m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
                 methods[key] = m;
             }
-            return m == null ? null : m.Invoke(this, null);
+            try
+            {
+                return m == null ? null : m.Invoke(this, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                Engine.LogException(e.InnerException);
+                return null;
+            }
         }
 
         internal override Component CloneFor(GameObject owner)
@@ -550,7 +567,17 @@ namespace UnityEngine
         internal void Step()
         {
             steppedFrame = Engine.frameCount;
-            if (!routine.MoveNext())
+            bool running;
+            try
+            {
+                running = routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Engine.LogException(e);
+                running = false;
+            }
+            if (!running)
             {
                 done = true;
                 Engine.Finished(this);
