@@ -550,9 +550,9 @@ public class GameManager : MonoBehaviour
 
     bool AllGoalsWereAchieved()
     {
-        for (int i = 98; i < 100; i ++)
+        for (int i = 0; i < 100; i ++)
         {
-            if (PlayerPrefs.GetInt("Level_" + (i + 1) + "_Clear", 0) == 0)
+            if (PlayerPrefs.GetInt("Level_" + (i + 1) + "_Goal", 0) == 0)
             {
                 return false;
             }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The getter always returns 10, whatever value was set.
+/// The player's hint balance, kept across scenes; callers save it under "PlayerHintPoints".
 /// </summary>
 public class PlayerHintPoints
 {
@@ -11,7 +11,7 @@ public class PlayerHintPoints
     {
         get
         {
-            return 10;
+            return playerHintPointsNumber;
         }
         set
         {
