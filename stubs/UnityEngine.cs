@@ -303,9 +303,13 @@ namespace UnityEngine
             return GetComponentsInChildren<T>().FirstOrDefault();
         }
 
+        /// <summary>
+        /// This object's components whether it is active or not, then those of its active
+        /// children, depth first.
+        /// </summary>
         public T[] GetComponentsInChildren<T>()
         {
-            return Tree().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
+            return Tree().Where(g => g == this || g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
         }
 
         /// <summary>
