@@ -34,11 +34,6 @@ namespace UnityEngine
         static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static List<Coroutine> coroutines = new List<Coroutine>();
 
-        public static IEnumerable<GameObject> Objects
-        {
-            get { return objects.ToList(); }
-        }
-
         public static void Log(string line)
         {
             Output(line);
@@ -262,11 +257,6 @@ namespace UnityEngine
             get { return (Transform)components[0]; }
         }
 
-        public bool activeSelf
-        {
-            get { return active; }
-        }
-
         public bool activeInHierarchy
         {
             get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -445,11 +435,6 @@ namespace UnityEngine
         public Vector3 position;
 
         public Transform parent { get; internal set; }
-
-        public int childCount
-        {
-            get { return children.Count; }
-        }
 
         /// <summary>
         /// Positions are plain world positions, so the parent changes nothing else.
@@ -772,7 +757,7 @@ namespace UnityEngine
 
     public enum RenderMode
     {
-        ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace
+        ScreenSpaceOverlay, ScreenSpaceCamera
     }
 
     public class Canvas : Behaviour
