@@ -115,7 +115,7 @@ public class ConsolePlayer
         return true;
     }
 
-    public void Run(float seconds)
+    private void Run(float seconds)
     {
         int frames = (int)Math.Ceiling(seconds / Time.deltaTime);
         for (int i = 0; i < frames; i++)
