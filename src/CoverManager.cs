@@ -282,7 +282,7 @@ public class CoverManager : MonoBehaviour
             totalChallengeAchieveCount += PlayerPrefs.GetInt($"Level_{j}_Goal", 0);
         }
         // Shown as clears/goals/100.
-        clearChallengeTotalRatio.text = $"{totalClearCount}/{totalChallengeAchieveCount}/{100}";
+        clearChallengeTotalRatio.text = $"{totalClearCount}/{totalChallengeAchieveCount}/100";
     }
 
     public void PopUpStorePanelButtonHandler()

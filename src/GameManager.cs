@@ -836,7 +836,7 @@ public class GameManager : MonoBehaviour
         playerHintPointsText.text = string.Format(LeanLocalization.GetTranslationText("PlayerHintPointsText"), PlayerHintPoints.PlayerHintPointsNumber);
         hintPointsNumberText.text = PlayerHintPoints.PlayerHintPointsNumber.ToString();
         // The received message shows 5 points for a watched ad.
-        receiveMessageText.text = string.Format(LeanLocalization.GetTranslationText("ReceiveMessageText"), 5);
+        receiveMessageText.text = string.Format(LeanLocalization.GetTranslationText("ReceiveMessageText"), (int)PublicInfo.RewardType.FiveHintPoints);
         animReceivePanel.Play("ShowMessage");
     }
 
@@ -852,13 +852,13 @@ public class GameManager : MonoBehaviour
         // Only 20, 50 and 100 start a purchase. Any other value just waits and shows the message.
         switch (num)
         {
-            case 20:
+            case (int)PublicInfo.RewardType.TwentyHintPoints:
                 IAPManager.Instance.Buy20HintPoints();
                 break;
-            case 50:
+            case (int)PublicInfo.RewardType.FiftyHintPoints:
                 IAPManager.Instance.Buy50HintPoints();
                 break;
-            case 100:
+            case (int)PublicInfo.RewardType.HundredHintPoints:
                 IAPManager.Instance.Buy100HintPoints();
                 break;
             default:
