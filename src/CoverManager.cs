@@ -950,15 +950,15 @@ public class CoverManager : MonoBehaviour
 
     bool MovableTileIsZero()
     {
-        int j = 0;
+        int movableTileCount = 0;
         for (int i = 0; i < allTiles.Length; i++)
         {
             if (TileNumberIsMovable(allTiles, i))
             {
-                j++;
+                movableTileCount++;
             }
         }
-        if (j == 0)
+        if (movableTileCount == 0)
         {
             return true;
         }
@@ -999,9 +999,9 @@ public class CoverManager : MonoBehaviour
     /// Cells holding 0 or -9 accept a tile in either direction. The third value depends on the
     /// direction: left passes -7, right passes -8.
     /// </summary>
-    bool TileOrOneWayTileIsReplaceable(Tile[] LineOfTiles, int i, int oneWayNmuber)
+    bool TileOrOneWayTileIsReplaceable(Tile[] LineOfTiles, int i, int oneWayNumber)
     {
-        if (LineOfTiles[i].Number == 0 || LineOfTiles[i].Number == -9 || LineOfTiles[i].Number == oneWayNmuber)
+        if (LineOfTiles[i].Number == 0 || LineOfTiles[i].Number == -9 || LineOfTiles[i].Number == oneWayNumber)
         {
             return true;
         }

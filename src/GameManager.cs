@@ -441,7 +441,7 @@ public class GameManager : MonoBehaviour
                 // only after the paste has read it.
                 ResetAllMovableTileObjects();
                 PasteRecordToAlltiles();
-                GenerateMovableTileObejectFromAllTile();
+                GenerateMovableTileObjectFromAllTile();
                 PlayStateMarkAnimationOnOneWayTile();
                 TilesNumberRecordList.RemoveAt(TilesNumberRecordList.Count - 1);
                 StepCounter.Instance.StepCount --;
@@ -955,7 +955,7 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    void GenerateMovableTileObejectFromAllTile()
+    void GenerateMovableTileObjectFromAllTile()
     {
         for (int i = 0; i < 6; i++)
         {
@@ -1607,12 +1607,12 @@ public class GameManager : MonoBehaviour
         endPosition[index, i - j - 1] = LineOfTiles[i].transform;
     }
 
-    bool TileOrOneWayTileIsReplaceable(Tile[] LineOfTiles, int i, int oneWayNmuber)
+    bool TileOrOneWayTileIsReplaceable(Tile[] LineOfTiles, int i, int oneWayNumber)
     {
         // A cell can be moved into when it is empty (0), when it holds -9, or when it holds the
         // one-way number for this direction. The callers pass -5 for up, -6 for down, -7 for left
         // and -8 for right.
-        if(LineOfTiles[i].Number == 0 || LineOfTiles[i].Number == -9 || LineOfTiles[i].Number == oneWayNmuber)
+        if(LineOfTiles[i].Number == 0 || LineOfTiles[i].Number == -9 || LineOfTiles[i].Number == oneWayNumber)
         {
             return true;
         } 

@@ -19,10 +19,10 @@ public class ShowFPS : MonoBehaviour
 
     void OnGUI()
     {
-        GUIStyle tt = new GUIStyle();
-        tt.fontSize = 40;
-        tt.normal.textColor = new Color32(100, 100, 100, 255);
-        GUI.Label(new Rect(Screen.width-120, 20, 100, 100), fps.ToString("f2"), tt);
+        GUIStyle style = new GUIStyle();
+        style.fontSize = 40;
+        style.normal.textColor = new Color32(100, 100, 100, 255);
+        GUI.Label(new Rect(Screen.width-120, 20, 100, 100), fps.ToString("f2"), style);
     }
 
     void Update()
